@@ -123,7 +123,7 @@ namespace Unity_Common_Lib
             {
                 return null;
             }
-            catch (NullReferenceException)
+            catch (ArgumentException)
             {
                 return null;
             }
@@ -171,9 +171,7 @@ namespace Unity_Common_Lib
                 len++;
             }
 
-            // Written in machine byte order, while FromBytes reads it big-endian; on little-endian
-            // machines true arrives as 0x01000000 and parses as false.
-            list.AddRange(BitConverter.GetBytes(expectingResponse ? (1) : (0)));
+            list.AddRange(new byte[] { 0, 0, 0, (byte)(expectingResponse ? (1) : (0)) });
 
             c = type.ToCharArray();
 
