@@ -62,7 +62,7 @@ namespace Unity_Common_Lib
             }
             else
             {
-                this.from = (from.Length > TO_FROM_LENGTH) ? (from.Substring(0, TO_FROM_LENGTH)) : (from);
+                this.from = (from.Length > TO_FROM_LENGTH) ? from.Substring(0, TO_FROM_LENGTH) : from;
             }
             if (to == null)
             {
@@ -70,7 +70,7 @@ namespace Unity_Common_Lib
             }
             else
             {
-                this.to = (to.Length > TO_FROM_LENGTH) ? (to.Substring(0, TO_FROM_LENGTH)) : (to);
+                this.to = (to.Length > TO_FROM_LENGTH) ? to.Substring(0, TO_FROM_LENGTH) : to;
             }
             this.expectingResponse = expectingResponse;
             if (type == null)
@@ -79,7 +79,7 @@ namespace Unity_Common_Lib
             }
             else
             {
-                this.type = (type.Length > TYPE_LENGTH) ? (type.Substring(0, TYPE_LENGTH)) : (type);
+                this.type = (type.Length > TYPE_LENGTH) ? type.Substring(0, TYPE_LENGTH) : type;
             }
         }
 
@@ -106,7 +106,7 @@ namespace Unity_Common_Lib
                 // The flag is read big-endian; only the value 1 means a response is expected.
                 if (BitConverter.IsLittleEndian)
                     Array.Reverse(toConv);
-                result.expectingResponse = (BitConverter.ToInt32(toConv, 0) == 1) ? (true) : (false);
+                result.expectingResponse = BitConverter.ToInt32(toConv, 0) == 1;
                 ptr += 4;
                 result.type = System.Text.Encoding.UTF8.GetString(buff, ptr, TYPE_LENGTH).Replace("\0", "");
                 ptr += TYPE_LENGTH;
@@ -140,15 +140,13 @@ namespace Unity_Common_Lib
         public byte[] ToBytes()
         {
             List<byte> list = new List<byte>();
-            char ch;
             int len;
 
             char[] c = from.ToCharArray();
 
             for (int i = 0; i < c.Length; i++)
             {
-                ch = c[i];
-                list.Add((byte)ch);
+                list.Add((byte)c[i]);
             }
             len = from.Length;
             while (len < TO_FROM_LENGTH)
@@ -161,8 +159,7 @@ namespace Unity_Common_Lib
 
             for (int i = 0; i < c.Length; i++)
             {
-                ch = c[i];
-                list.Add((byte)ch);
+                list.Add((byte)c[i]);
             }
             len = to.Length;
             while (len < TO_FROM_LENGTH)
@@ -171,14 +168,13 @@ namespace Unity_Common_Lib
                 len++;
             }
 
-            list.AddRange(new byte[] { 0, 0, 0, (byte)(expectingResponse ? (1) : (0)) });
+            list.AddRange(new byte[] { 0, 0, 0, (byte)(expectingResponse ? 1 : 0) });
 
             c = type.ToCharArray();
 
             for (int i = 0; i < c.Length; i++)
             {
-                ch = c[i];
-                list.Add((byte)ch);
+                list.Add((byte)c[i]);
             }
             len = this.type.Length;
             while (len < TYPE_LENGTH)
