@@ -39,15 +39,10 @@ namespace Unity_Common_Lib
         public ClientInfo(string info)
         {
             string[] split = info.Split(new char[] { ',' });
-            string mac = split[0];
-            string name = split[1];
-            ClientType type = (ClientType)Enum.Parse(typeof(ClientType), split[2], true);
-            DateTime ls = DateTime.Parse(split[3]);
-
-            m_mac = mac;
-            m_name = name;
-            m_type = type;
-            m_lastSeen = ls;
+            m_mac = split[0];
+            m_name = split[1];
+            m_type = (ClientType)Enum.Parse(typeof(ClientType), split[2], true);
+            m_lastSeen = DateTime.Parse(split[3]);
         }
     }
 }
